@@ -84,10 +84,8 @@ namespace AppServer
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
-            IEnumerable<string> filas = Proveedor(ProviderName).Where(f => f.Contains(CommandText));
-            if (Count != -1)
-                filas = filas.Take(Count);
-            RecsOut = filas.Count();
+            List<string> filas = Proveedor(ProviderName).Where(f => f.Contains(CommandText)).Take(Count == -1 ? int.MaxValue : Count).ToList();
+            RecsOut = filas.Count;
             if (OwnerData != null)
                 OwnerData = ProviderName;
             return String.Join("\n", filas);
