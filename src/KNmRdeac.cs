@@ -80,8 +80,13 @@ namespace KNmRdeacBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call builds a new channel and replaces the one held in com.
+            // Each call builds a new channel and replaces the one held in com. The old channel is
+            // aborted, not closed, so that it is released even when it has faulted.
             var wrapper = new ServiceWrapper<IDataAccessService>(valueA, valueB);
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = wrapper.Channel;
         }
         #endregion
