@@ -14,7 +14,7 @@ namespace KNmRdeacBD
     [ComVisible(true)]
     public interface IKNmRdeac
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String servidor, String puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out String p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -45,8 +45,8 @@ namespace KNmRdeacBD
         private object g_data_in;
         private object g_data_out;
         private String g_Txterror;
-        private String g_valueA;
-        private String g_valueB;
+        private String g_servidor;
+        private String g_puerto;
 
         //Mensaje Error
         private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
@@ -64,7 +64,7 @@ namespace KNmRdeacBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // Only a result of 1 counts as a failed login here and raises the service's error
             // text. ProgramLogin returns 0 on its own link or timeout errors, so those do not stop
             // the retry that follows.
@@ -76,13 +76,13 @@ namespace KNmRdeacBD
         #endregion
 
         #region Metodos WCF
-        public void Set_Appserver(string valueA, String valueB)
+        public void Set_Appserver(string servidor, String puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
             // Each call builds a new channel and replaces the one held in com. The old channel is
             // aborted, not closed, so that it is released even when it has faulted.
-            var wrapper = new ServiceWrapper<IDataAccessService>(valueA, valueB);
+            var wrapper = new ServiceWrapper<IDataAccessService>(servidor, puerto);
             if (com != null)
             {
                 ((IClientChannel)com).Abort();

@@ -4,18 +4,18 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a session channel of contract T to the application server valueA (host name) on port
-    /// valueB, at the endpoint named after the contract.
+    /// Opens a session channel of contract T to the application server servidor (host name) on port
+    /// puerto, at the endpoint named after the contract.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(String valueA, String valueB)
+        public ServiceWrapper(String servidor, String puerto)
         {
             // Transport security is off: the session that the contract requires comes from TCP.
             var binding = new NetTcpBinding(SecurityMode.None);
-            var address = new EndpointAddress(String.Format("net.tcp://{0}:{1}/{2}", valueA, valueB, typeof(T).Name));
+            var address = new EndpointAddress(String.Format("net.tcp://{0}:{1}/{2}", servidor, puerto, typeof(T).Name));
             Channel = new ChannelFactory<T>(binding, address).CreateChannel();
         }
     }
