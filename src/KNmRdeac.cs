@@ -493,8 +493,7 @@ namespace KNmRdeacBD
             try
             {
                 object[] arPar = (object[])pDataIN;
-                int result = com.GenerarRMT(arPar);
-                return result;
+                return com.GenerarRMT(arPar);
             }
             catch (FaultException e)
             {
